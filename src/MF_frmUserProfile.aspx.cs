@@ -420,6 +420,7 @@ public partial class MF_frmUserProfile : BasePage
             txtProfileName.Enabled = true;
             chkDefault.Checked = false;
             chkDefault.Enabled = true;
+            btnSave.Enabled = true;
             BindSchemeDetails(-1);
         }
     }

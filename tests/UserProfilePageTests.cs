@@ -90,11 +90,13 @@ public class UserProfilePageTests
     }
 
     [Fact]
-    public void Cancel_ReturnsToList()
+    public void Cancel_ReturnsToList_ThenCreateNewCanSave()
     {
+        Seed(USER, "MINE");
         Browser objBrowser = new Browser("user");
-        Assert.Contains("id=\"divMain\" style=\"display:none;\"", objBrowser.Post("", "btnCreateNew", "Create New"));
+        Assert.Contains("id=\"divMain\" style=\"display:none;\"", objBrowser.Post(objBrowser.Row("MINE") + "$lnkbtnView"));
         Assert.Contains("id=\"divAddProfile\" style=\"display:none;\"", objBrowser.Post("", "btnCancel", "Cancel"));
+        Assert.DoesNotMatch("btnSave\"[^>]*disabled", objBrowser.Post("", "btnCreateNew", "Create New"));
     }
     #endregion
 
