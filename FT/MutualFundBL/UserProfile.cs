@@ -78,11 +78,11 @@ namespace FT.MutualFundBL
                 {
                     objConn.Open();
                     using (NpgsqlTransaction objTran = objConn.BeginTransaction())
+                    using (NpgsqlCommand objCmd = new NpgsqlCommand(nProfileId == -1
+                        ? "INSERT INTO MFUserProfile (nUserId, sProfileName, isDefault, IsSystemProfile) VALUES (@nUserId, @strProfileName, @isDefault, @isSystemProfile) RETURNING nProfileId"
+                        : "UPDATE MFUserProfile SET sProfileName = @strProfileName, isDefault = @isDefault, IsSystemProfile = @isSystemProfile" +
+                          " WHERE nProfileId = @nProfileId AND (nUserId = @nUserId OR IsSystemProfile = 'Y') RETURNING nProfileId", objConn, objTran))
                     {
-                        NpgsqlCommand objCmd = new NpgsqlCommand(nProfileId == -1
-                            ? "INSERT INTO MFUserProfile (nUserId, sProfileName, isDefault, IsSystemProfile) VALUES (@nUserId, @strProfileName, @isDefault, @isSystemProfile) RETURNING nProfileId"
-                            : "UPDATE MFUserProfile SET sProfileName = @strProfileName, isDefault = @isDefault, IsSystemProfile = @isSystemProfile" +
-                              " WHERE nProfileId = @nProfileId AND (nUserId = @nUserId OR IsSystemProfile = 'Y') RETURNING nProfileId", objConn, objTran);
                         objCmd.Parameters.AddWithValue("nUserId", nUserId);
                         objCmd.Parameters.AddWithValue("strProfileName", strProfileName);
                         objCmd.Parameters.AddWithValue("isDefault", isDefault.ToString());
