@@ -88,8 +88,8 @@ public partial class MF_frmUserProfile : BasePage
                 BindUserProfiles();
                 //Back flow trigger
                 hidBackMenuId.Value = "UP";
+                ValidateMax();
             }
-            ValidateMax();
         }
         catch (Exception ex)
         {
@@ -535,6 +535,7 @@ public partial class MF_frmUserProfile : BasePage
         {
             ShowCustomizedErrorMessage("Scheme removed from the profile", this.Page, this.GetType());
             BindSchemeDetails(nProfId);
+            btnAddScheme.Enabled = MFConfigManager.MF_MAX_PROFILESCHEMES > iMAXSchemes;
         }
         else
         {

@@ -140,7 +140,7 @@ public class UserProfilePageTests
     }
 
     [Fact]
-    public void CreateNew_DisabledAtMaxProfiles()
+    public void CreateNewAndAddScheme_DisabledAtMax_AlsoOnPostBack()
     {
         Seed(ADMIN, "SYS", "N", "Y");
         for (int i = 0; i < 3; i++)
@@ -149,7 +149,15 @@ public class UserProfilePageTests
         }
         Assert.DoesNotMatch("btnCreateNew\"[^>]*disabled", new Browser("user").Html);
         Seed(USER, "P3");
-        Assert.Matches("btnCreateNew\"[^>]*disabled", new Browser("user").Html);
+        Browser objBrowser = new Browser("user");
+        Assert.Matches("btnCreateNew\"[^>]*disabled", objBrowser.Html);
+        Assert.Matches("btnCreateNew\"[^>]*disabled", objBrowser.Post(objBrowser.Row("P3") + "$lnkbtnEdit"));
+
+        Seed(ADMIN, "FULL", "N", "N", 101, 102, 103, 104, 105);
+        Browser objAdmin = new Browser("admin");
+        Assert.Matches("btnAddScheme\"[^>]*disabled", objAdmin.Post(objAdmin.Row("FULL") + "$lnkbtnEdit"));
+        Assert.Matches("btnAddScheme\"[^>]*disabled", objAdmin.Post("", "txtProfileName", "sys", "btnSave", "Save"));
+        Assert.DoesNotMatch("btnAddScheme\"[^>]*disabled", objAdmin.Post("", "gvSchemelst$ctl02$lnkDel.x", "1", "gvSchemelst$ctl02$lnkDel.y", "1"));
     }
 
     [Fact]
